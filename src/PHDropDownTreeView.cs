@@ -94,10 +94,7 @@ namespace WindowsFormsApplication13
 
     public bool AlignLeft
     {
-      // The getter reports true when the drop-down is right-aligned, while the setter stores the
-      // inverse of the value it is given. Reading the property back therefore does not return what
-      // was set.
-      get { return (((DropDownEditorButton)(this.ultraComboEditor1.ButtonsRight[0] as EditorButtonBase)).RightAlignDropDown == DefaultableBoolean.True); }
+      get { return (((DropDownEditorButton)(this.ultraComboEditor1.ButtonsRight[0] as EditorButtonBase)).RightAlignDropDown == DefaultableBoolean.False); }
       set
       {
         (this.ultraComboEditor1.ButtonsRight[0] as DropDownEditorButton).RightAlignDropDown =
@@ -312,7 +309,7 @@ namespace WindowsFormsApplication13
         var button = this.ultraComboEditor1.ButtonsRight[0] as DropDownEditorButton;
         // Tab closes the tree and moves focus forward, instead of moving focus inside the tree.
         button.CloseUp();
-        this.phTreeView1.TreeView.SelectNextControl(this, true, true, false, true);
+        this.Parent.SelectNextControl(this, true, true, false, true);
 
       }
     }

@@ -5,6 +5,14 @@ using System.Windows.Forms;
 
 namespace WindowsFormsApplication13
 {
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Application.Run(new Form1());
+        }
+    }
 
     public class Tester
     {
@@ -13,8 +21,7 @@ namespace WindowsFormsApplication13
         public Tester Parent { get; set; }
 
         /// <summary>
-        /// The drop-down preselection builds node keys from this value, so changing it changes
-        /// which node is found.
+        /// The grid shows a tester by this name; the drop-down's node keys use the Id instead.
         /// </summary>
         public override string ToString()
         {
@@ -136,10 +143,9 @@ namespace WindowsFormsApplication13
                 Infragistics.Win.UltraWinGrid.UltraGridCell cell = row.Cells["Tester"];
                 if (cell != null && cell.Value != null)
                 {
-                    // Tester.ToString returns Name, so the key looked up is "organisation_" plus
-                    // the name, e.g. "organisation_Level1_1". If no node has that key, nothing is
-                    // preselected.
-                    Infragistics.Win.UltraWinTree.UltraTreeNode node = this.phDropDownTreeView1.TreeView.GetNodeByKey("organisation_" + cell.Value.ToString());
+                    // FormUtility keys each node "organisation_" plus the tester's Id, e.g.
+                    // "organisation_2". If no node has that key, nothing is preselected.
+                    Infragistics.Win.UltraWinTree.UltraTreeNode node = this.phDropDownTreeView1.TreeView.GetNodeByKey("organisation_" + ((Tester)cell.Value).Id);
                     if (node != null)
                     {
                         node.Selected = true;
