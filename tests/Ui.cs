@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTree;
@@ -101,7 +102,8 @@ namespace WindowsFormsApplication13.Tests
 
         public void HoldingCtrl(Action action)
         {
-            Xdotool("keydown ctrl");
+            Point corner = Do(() => form.PointToScreen(new Point(form.ClientSize.Width - 2, form.ClientSize.Height - 2)));
+            Xdotool(string.Format("mousemove {0} {1} keydown ctrl", corner.X, corner.Y));
             try
             {
                 action();
@@ -110,6 +112,18 @@ namespace WindowsFormsApplication13.Tests
             {
                 Xdotool("keyup ctrl");
             }
+        }
+
+        public static UltraTreeNode Node(TreeNodesCollection nodes, string key, string text)
+        {
+            UltraTreeNode node = new UltraTreeNode { Key = key, Text = text, Tag = key };
+            nodes.Add(node);
+            return node;
+        }
+
+        public static string[] Texts(UltraTree tree)
+        {
+            return tree.SelectedNodes.Select(n => n.Text).OrderBy(t => t).ToArray();
         }
 
         public void Dispose()

@@ -145,9 +145,12 @@ namespace Infragistics.Win.UltraWinTree
                 tree.Invalidate();
         }
 
+        /// <summary>
+        /// Enumerates the selection as it stood, so callers may change it meanwhile.
+        /// </summary>
         public IEnumerator<UltraTreeNode> GetEnumerator()
         {
-            return List.GetEnumerator();
+            return ((IEnumerable<UltraTreeNode>)List.ToArray()).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
