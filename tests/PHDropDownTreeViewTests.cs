@@ -25,10 +25,7 @@ namespace WindowsFormsApplication13.Tests
                 Ui.Node(Ui.Node(control.TreeView.Nodes, "organisation_4", "Delta").Nodes, "organisation_5", "Beta");
                 if (setUp != null)
                     setUp(control);
-                Form form = new Form { ClientSize = new Size(800, 300) };
-                form.Controls.Add(control);
-                form.Controls.Add(new TextBox { Location = new Point(10, 250) });
-                return form;
+                return Ui.Host(control, 800);
             });
         }
 

@@ -23,10 +23,7 @@ namespace WindowsFormsApplication13.Tests
                 Ui.Node(a.Nodes, "a2", "A2").Tag = "shared";
                 Ui.Node(Ui.Node(view.TreeView.Nodes, "b", "B").Nodes, "b1", "B1").Tag = "shared";
                 setUp(view);
-                Form form = new Form { ClientSize = new Size(400, 300) };
-                form.Controls.Add(view);
-                form.Controls.Add(new TextBox { Location = new Point(10, 250) });
-                return form;
+                return Ui.Host(view, 400);
             });
         }
 

@@ -114,6 +114,17 @@ namespace WindowsFormsApplication13.Tests
             }
         }
 
+        /// <summary>
+        /// A form holding the control and, after it in the tab order, a TextBox.
+        /// </summary>
+        public static Form Host(Control control, int width)
+        {
+            Form form = new Form { ClientSize = new Size(width, 300) };
+            form.Controls.Add(control);
+            form.Controls.Add(new TextBox { Location = new Point(10, 250) });
+            return form;
+        }
+
         public static UltraTreeNode Node(TreeNodesCollection nodes, string key, string text)
         {
             UltraTreeNode node = new UltraTreeNode { Key = key, Text = text, Tag = key };

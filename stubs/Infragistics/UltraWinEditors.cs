@@ -68,7 +68,7 @@ namespace Infragistics.Win.UltraWinEditors
     {
         private Popup popup;
         private ToolStripControlHost host;
-        private Control anchor;
+        private Control currentAnchor;
 
         public Control Control { get; set; }
         public Size PreferredDropDownSize { get; set; }
@@ -107,7 +107,7 @@ namespace Infragistics.Win.UltraWinEditors
                     if (Owner.IsDisposed)
                         return;
                     if (Control.ContainsFocus)
-                        this.anchor.Focus();
+                        currentAnchor.Focus();
                     Owner.OnAfterEditorButtonCloseUp(new EditorButtonEventArgs(this));
                 };
                 Owner.Disposed += delegate
@@ -117,7 +117,7 @@ namespace Infragistics.Win.UltraWinEditors
                 };
             }
 
-            this.anchor = anchor;
+            currentAnchor = anchor;
             Size size = PreferredDropDownSize.IsEmpty ? Control.Size : PreferredDropDownSize;
             int left = RightAlignDropDown == DefaultableBoolean.True ? bounds.Right - size.Width : bounds.Left;
             popup.Size = size;
@@ -245,20 +245,6 @@ namespace Infragistics.Win.UltraWinEditors
             Rectangle text = new Rectangle(3, 0, Width - ArrowWidth - 3, Height);
             TextRenderer.DrawText(e.Graphics, Text, Font, text, ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
             ControlPaint.DrawComboButton(e.Graphics, ArrowBounds, ButtonState.Normal);
-            if (Focused)
-                ControlPaint.DrawFocusRectangle(e.Graphics, text);
-        }
-
-        protected override void OnGotFocus(EventArgs e)
-        {
-            base.OnGotFocus(e);
-            Invalidate();
-        }
-
-        protected override void OnLostFocus(EventArgs e)
-        {
-            base.OnLostFocus(e);
-            Invalidate();
         }
 
         private class ComboEmbeddableEditor : EmbeddableEditorBase
