@@ -34,7 +34,8 @@ namespace WindowsFormsApplication13.Tests
                 });
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
-                shown.WaitOne();
+                if (!shown.WaitOne(30000))
+                    throw new TimeoutException("the form was not shown");
             }
             Settle();
         }
