@@ -155,8 +155,11 @@ namespace WindowsFormsApplication13
     {
       var node = this.phTreeView1.TreeView.GetNodeByKey(nodeKey);
       this.phTreeView1.TreeView.ActiveNode = node;
-      // Throws when nodeKey does not exist, because GetNodeByKey then returns no node.
-      node.Selected = true;
+      // When nodeKey does not exist, GetNodeByKey returns no node and nothing more is selected.
+      if (node != null)
+      {
+        node.Selected = true;
+      }
       this.UpdateText();
     }
 
@@ -404,7 +407,7 @@ namespace WindowsFormsApplication13
     /// <summary>
     /// Select the item in the treeView that starts with the text
     /// </summary>
-    private void SelectFirstItemInTree(TreeNodesCollection nodes, string searchValue)
+    private bool SelectFirstItemInTree(TreeNodesCollection nodes, string searchValue)
     {
       foreach (UltraTreeNode node in nodes)
       {
@@ -415,17 +418,19 @@ namespace WindowsFormsApplication13
           this.phTreeView1.TreeView.SelectedNodes.Clear();
           this.phTreeView1.TreeView.ActiveNode = node;
           node.Selected = true;
-          // The break only stops the search at this level. Matches found in the subtrees of
-          // earlier siblings have already selected their node, and they cleared the selection
-          // before doing so.
-          break;
+          // The first match ends the whole search, so no later node replaces it.
+          return true;
 
         }
-        // Searches depth-first, so a child of an earlier sibling can be matched before a later
+        // Searches depth-first, so a child of an earlier sibling is matched before a later
         // sibling.
-        this.SelectFirstItemInTree(node.Nodes, searchValue);
+        if (this.SelectFirstItemInTree(node.Nodes, searchValue))
+        {
+          return true;
+        }
 
       }
+      return false;
     }
 
     private void UpdateText()
