@@ -305,7 +305,7 @@ namespace WindowsFormsApplication13
       }
     }
 
-    private void ultraTree1_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+    private void phTreeView1_PHPreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
     {
       if (e.KeyCode == Keys.Tab)
       {
@@ -317,7 +317,7 @@ namespace WindowsFormsApplication13
       }
     }
 
-    private void PHDropDownTreeview2_Resize(object sender, EventArgs e)
+    private void PHDropDownTreeView_Resize(object sender, EventArgs e)
     {
       // Keeps the tree and the combo at the control's width whenever the control is resized.
       this.phTreeView1.Width = this.Width;
@@ -521,7 +521,7 @@ namespace WindowsFormsApplication13
       this.phTreeView1.PHBeforeSelect += new BeforeNodeSelectEventHandler(this.phTreeView1_PHBeforeSelect);
       this.phTreeView1.PHAfterSelect += new AfterNodeSelectEventHandler(this.phTreeView1_PHAfterSelect);
       this.phTreeView1.PHBeforeExpand += new EventHandler<CancelableNodeEventArgs>(this.phTreeView1_PHBeforeExpand);
-      this.phTreeView1.PHPreviewKeyDown += new PreviewKeyDownEventHandler(this.ultraTree1_PreviewKeyDown);
+      this.phTreeView1.PHPreviewKeyDown += new PreviewKeyDownEventHandler(this.phTreeView1_PHPreviewKeyDown);
       // 
       // ultraComboEditor1
       // 
@@ -551,7 +551,7 @@ namespace WindowsFormsApplication13
       this.Controls.Add(this.ultraComboEditor1);
       this.Name = "PHDropDownTreeView";
       this.Size = new Size(154, 192);
-      this.Resize += new EventHandler(this.PHDropDownTreeview2_Resize);
+      this.Resize += new EventHandler(this.PHDropDownTreeView_Resize);
       ((System.ComponentModel.ISupportInitialize)(this.ultraComboEditor1)).EndInit();
       this.ResumeLayout(false);
       this.PerformLayout();
