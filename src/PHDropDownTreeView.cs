@@ -15,7 +15,7 @@ namespace WindowsFormsApplication13
     {
       get
       {
-        return (this.ultraComboEditor1 as UltraComboEditor).Editor;
+        return this.ultraComboEditor1.Editor;
       }
     }
 
@@ -94,7 +94,7 @@ namespace WindowsFormsApplication13
 
     public bool AlignLeft
     {
-      get { return (((DropDownEditorButton)(this.ultraComboEditor1.ButtonsRight[0] as EditorButtonBase)).RightAlignDropDown == DefaultableBoolean.False); }
+      get { return ((DropDownEditorButton)this.ultraComboEditor1.ButtonsRight[0]).RightAlignDropDown == DefaultableBoolean.False; }
       set
       {
         (this.ultraComboEditor1.ButtonsRight[0] as DropDownEditorButton).RightAlignDropDown =
@@ -207,7 +207,7 @@ namespace WindowsFormsApplication13
 
     private int GetRequiredWidth()
     {
-      SizeF size = (SizeF)this.Size;
+      SizeF size = this.Size;
       var texts = new List<string>();
       foreach (UltraTreeNode node in this.TreeView.Nodes)
       {
@@ -271,7 +271,6 @@ namespace WindowsFormsApplication13
       e.Cancel = true;
       if (!this._readOnly)
       {
-        var button = this.ultraComboEditor1.ButtonsRight[0] as DropDownEditorButton;
         this.DropDown();
       }
     }

@@ -224,8 +224,8 @@ namespace WindowsFormsApplication13
                     // With Ctrl, only the difference from the previous pass matters. For example,
                     // if the previous selection is {A, B} and the new one is {B, C}, then C is
                     // newly selected and A was dropped.
-                    var selectedNodes = e.NewSelections.OfType<UltraTreeNode>().Except(_selectedNodes_Prev.OfType<UltraTreeNode>()).ToList();
-                    var reSelectionNodes = _selectedNodes_Prev.OfType<UltraTreeNode>().Except(e.NewSelections.OfType<UltraTreeNode>()).ToList();
+                    var selectedNodes = e.NewSelections.OfType<UltraTreeNode>().Except(_selectedNodes_Prev).ToList();
+                    var reSelectionNodes = _selectedNodes_Prev.Except(e.NewSelections.OfType<UltraTreeNode>()).ToList();
 
                     selectedNodes.ForEach(nsn => SelectAllChildNode(nsn));
 

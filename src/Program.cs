@@ -173,7 +173,6 @@ namespace WindowsFormsApplication13
             // node is written back, as its Tag.
             if (this.phDropDownTreeView1.TreeView.SelectedNodes != null && this.phDropDownTreeView1.TreeView.SelectedNodes.Count > 0)
             {
-                Infragistics.Win.UltraWinTree.UltraTreeNode node = this.phDropDownTreeView1.TreeView.SelectedNodes[0];
                 if (this.ultraGrid1.ActiveRow != null)
                 {
                     Infragistics.Win.UltraWinGrid.UltraGridRow row = this.ultraGrid1.ActiveRow;
