@@ -483,8 +483,7 @@ namespace WindowsFormsApplication13
         else
         {
           // With any filter other than None, only nodes whose key contains this marker are listed.
-          string FilterText = "organisation_";
-          if (node.Key.Contains(FilterText))
+          if (node.Key.Contains(FormUtility.TREE_NODE_ORGANISATION))
           {
             this._orderedList.Add(node);
           }

@@ -145,7 +145,7 @@ namespace WindowsFormsApplication13
                 {
                     // FormUtility keys each node "organisation_" plus the tester's Id, e.g.
                     // "organisation_2". If no node has that key, nothing is preselected.
-                    Infragistics.Win.UltraWinTree.UltraTreeNode node = this.phDropDownTreeView1.TreeView.GetNodeByKey("organisation_" + ((Tester)cell.Value).Id);
+                    Infragistics.Win.UltraWinTree.UltraTreeNode node = this.phDropDownTreeView1.TreeView.GetNodeByKey(FormUtility.TREE_NODE_ORGANISATION + ((Tester)cell.Value).Id);
                     if (node != null)
                     {
                         node.Selected = true;
@@ -160,7 +160,7 @@ namespace WindowsFormsApplication13
             {
                 // This is a substring test, not a prefix test. A single node without the marker
                 // cancels the whole new selection.
-                if (!node.Key.Contains("organisation_"))
+                if (!node.Key.Contains(FormUtility.TREE_NODE_ORGANISATION))
                 {
                     e.Cancel = true;
                 }
