@@ -225,16 +225,16 @@ namespace WindowsFormsApplication13
                     // if the previous selection is {A, B} and the new one is {B, C}, then C is
                     // newly selected and A was dropped.
                     var selectedNodes = e.NewSelections.OfType<UltraTreeNode>().Except(_selectedNodes_Prev).ToList();
-                    var reSelectionNodes = _selectedNodes_Prev.Except(e.NewSelections.OfType<UltraTreeNode>()).ToList();
+                    var droppedNodes = _selectedNodes_Prev.Except(e.NewSelections.OfType<UltraTreeNode>()).ToList();
 
-                    selectedNodes.ForEach(nsn => SelectAllChildNode(nsn));
+                    selectedNodes.ForEach(n => SelectAllChildNode(n));
 
                     if (SelectSimilarItem)
                     {
                         // Tag matches for dropped leaves are cleared before matches for the
                         // current selection are added back. Because of this order, a tag that is
                         // still shared by a selected leaf stays selected.
-                        reSelectionNodes.Where(nsn => !nsn.HasNodes).ForEach(rsn => UnselectSimilarItems(rsn));
+                        droppedNodes.Where(n => !n.HasNodes).ForEach(n => UnselectSimilarItems(n));
                         ultraTree.SelectedNodes.OfType<UltraTreeNode>().Where(n => !n.HasNodes).ForEach(n => SelectSimilarNode(n));
                     }
                 }
@@ -467,9 +467,9 @@ namespace WindowsFormsApplication13
         private void SelectSimilarNode(UltraTreeNode node)
         {
             List<UltraTreeNode> similarNodes = FindSimilarNodes(ultraTree.Nodes, node);
-            similarNodes.ForEach(ntbs => {
-                ntbs.Selected = true;
-                this.ExpandNodeAndParent(ntbs);
+            similarNodes.ForEach(similarNode => {
+                similarNode.Selected = true;
+                this.ExpandNodeAndParent(similarNode);
             });
         }
 
@@ -480,7 +480,7 @@ namespace WindowsFormsApplication13
         private void UnselectSimilarItems(UltraTreeNode node)
         {
             List<UltraTreeNode> similarNodes = FindSimilarNodes(ultraTree.Nodes, node);
-            similarNodes.ForEach(ntbs => ntbs.Selected = false);
+            similarNodes.ForEach(similarNode => similarNode.Selected = false);
         }
 
         /// <summary>

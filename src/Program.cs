@@ -105,20 +105,20 @@ namespace WindowsFormsApplication13
         {
             // Hierarchy: Root(1) has children Level1_1(2) and Level1_2(3), and Level1_1 has child
             // level2_1(4). A null Parent marks the root.
-            Tester level1par = new Tester { Id = 1, Name = "Root", Parent = null };
+            Tester root = new Tester { Id = 1, Name = "Root", Parent = null };
 
-            Tester level1_1 = new Tester { Id = 2, Name = "Level1_1", Parent = level1par };
-            Tester level1_2 = new Tester { Id = 3, Name = "Level1_2", Parent = level1par };
+            Tester level1_1 = new Tester { Id = 2, Name = "Level1_1", Parent = root };
+            Tester level1_2 = new Tester { Id = 3, Name = "Level1_2", Parent = root };
 
-            Tester level2par1 = new Tester { Id = 4, Name = "level2_1", Parent = level1_1 };
+            Tester level2_1 = new Tester { Id = 4, Name = "level2_1", Parent = level1_1 };
 
-            _testers.Add(level1par);
+            _testers.Add(root);
             _testers.Add(level1_1);
             _testers.Add(level1_2);
-            _testers.Add(level2par1);
+            _testers.Add(level2_1);
 
             _ds.Add(new DataSource() { Id = 1, Tester = level1_1 });
-            _ds.Add(new DataSource() { Id = 2, Tester = level2par1 });
+            _ds.Add(new DataSource() { Id = 2, Tester = level2_1 });
 
             ultraGrid1.DataSource = _ds;
 
